@@ -344,7 +344,6 @@ public class GameManager : MonoBehaviour {
                 if(rewardType == 0)
                 {
                     livesSys.refillOneLife();
-                    PlayerPrefs.SetInt("LivesLeft", PlayerPrefs.GetInt("LivesLeft") + 1);
                 }
                 if(rewardType == 1)
                 {
