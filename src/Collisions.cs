@@ -37,7 +37,7 @@ public class Collisions : MonoBehaviour
         if (coll.name == "End")
         {
             GetComponent<MouseMove2D>().OnHitEndColl();
-            LvlEngine.LevelDone();
+            LvlEngine.StartLevelDone();
 			if (PlayerPrefs.GetInt("Sounds")==0) 
 			{
 				victorySound.Play();

@@ -91,6 +91,7 @@ public class LevelEngine : MonoBehaviour
     {
         //LOAD THE CURRENT LEVEL AND INITIALIZE IT
         currentLevel = PlayerPrefs.GetInt("currentLevel");
+        LevelNumber = currentLevel;
         // Levels whose number matches the remote bonus value modulo 10 build the bonus maze; e.g.
         // a value of 23 gives 3, so only saved level 3 is a bonus level here.
         if (currentLevel != (FirebaseDataManager.instance.GetLevelBonusLevel()%10))
@@ -140,7 +141,7 @@ public class LevelEngine : MonoBehaviour
         HZIncentivizedAd.Fetch();
     }
 
-    private void StartLevelDone()
+    public void StartLevelDone()
     {
         //LEVELS DONE
         LevelDone();
@@ -469,8 +470,6 @@ public class LevelEngine : MonoBehaviour
                 if (rewardType == 0)
                 {
                     GetComponent<LivesManager>().refillOneLife();
-                    // The life is added through LivesManager and to the LivesLeft key directly.
-                    PlayerPrefs.SetInt("LivesLeft", PlayerPrefs.GetInt("LivesLeft") + 1);
 
                     ////FIREBASE
                     FirebaseAnalytics.LogEvent("Rewarded_Video_Ingame",
