@@ -19,6 +19,8 @@ public class FirebaseDataManager : MonoBehaviour
     /// </summary>
     int onlineVersion = -1; //Version number, -1 when not connected
 
+    public string connectionCheckUri = "http://www.google.com"; //Page that answers when online
+
     public int levelToModify;
     public AllLevels allData;
     public mazeManager levelReference;
@@ -67,7 +69,7 @@ public class FirebaseDataManager : MonoBehaviour
     {       
 
 		// Connected to internet ? GetHtmlFromUlr will return empty
-        string HtmlText = GetHtmlFromUri("http://www.google.com");
+        string HtmlText = GetHtmlFromUri(connectionCheckUri);
 
 
 		//IF not
@@ -235,6 +237,7 @@ public class FirebaseDataManager : MonoBehaviour
 
         Firebase.Unity.Editor.FirebaseEditorExtensions.SetEditorDatabaseUrl(Firebase.FirebaseApp.DefaultInstance, "https://your-project-id.firebaseio.com/"); //PRODUCTION ENVIROMENT
 
+        StartCoroutine(ReturnZeroVersion());
         //Get the version - If it fails -> onlineVersion = 0
         FirebaseDatabase.DefaultInstance.GetReference("V0/version").GetValueAsync().ContinueWith(task =>
 		{
