@@ -31,7 +31,7 @@ public class LevelEditor : MonoBehaviour {
     }
     void SaveForResources(string json)
     {
-        File.WriteAllText(Application.persistentDataPath + "/LevelsRes.json", json);
+        File.WriteAllText(Application.persistentDataPath + "/LevelsRes" + versionNumber + ".json", json);
     }
     public void LoadLevelFromAllLevels()
     {
