@@ -9,7 +9,7 @@ using static Build;
 /// "1-1" (2), the edit-mode level editor (3), the stage menus Home0..Home2 and the remote-config
 /// readout.
 /// </summary>
-static class Scenes
+public static class Scenes
 {
     public static void Register()
     {
@@ -292,6 +292,11 @@ static class Scenes
         controller.artefactObj = data.levelReference.artefactObj;
         controller.arrowObj = data.levelReference.arrowObj;
         controller.obstacleObj = data.levelReference.obstacleObj;
+        controller.lvlData = new LevelData
+        {
+            LP = new[] { new Vector3(3, 0, 3) }, LR = new[] { 90 }, KP = new[] { new Vector3(1, 0, 1) }, EP = new Vector3[0],
+            CP = new[] { new Vector3(5, 0, 5) }, AP = new Vector3[0], AR = new int[0], OP = new Vector3[0], OR = new int[0]
+        };
         controller.sizeX = 9;
         controller.sizeZ = 11;
         controller.seed = 7;

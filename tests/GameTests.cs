@@ -101,8 +101,12 @@ public class GameTests
         Assert.Contains("timer 1.1 of 6 running", output);
         Assert.Contains("Artefacts = 0", output);
 
-        string poor = Level(5, ",\"Artefacts\":299", "set LevelEngine.LevelEngine.timeLimit 6", "wait 14", "click ContinueButton", "show");
+        string poor = Level(5, ",\"Artefacts\":299", "set LevelEngine.LevelEngine.timeLimit 6", "wait 14", "click ContinueButton", "show",
+            "click CoinsVideoButton", "call LevelEngine.LevelEngine.ShowIncentivizedAd 0", "prefs");
         Assert.Contains("window ShopWindow", poor);
+        Assert.Contains("Analytics: Rewarded_Video_Ingame Level=5, Reward=Cins_50", poor);
+        Assert.Contains("Artefacts = 349", poor);
+        Assert.Contains("LivesLeft = 10", poor);
     }
 
     [Fact]
