@@ -1,11 +1,5 @@
 // Stand-in for the Heyzap ad SDK: no ads are shown; each call is logged, and a rewarded video
 // tells its listener that it was watched to the end.
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 
 namespace Heyzap

@@ -1,11 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): the vector, rotation and number helpers the game's
 // scripts call, with the engine's conventions (y up, angles in degrees, rounding half to even).
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using System.Threading;
-using System.Threading.Tasks;
 namespace UnityEngine
 {
     public struct Vector3
@@ -23,7 +18,6 @@ namespace UnityEngine
 
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
-        public static Vector3 up => new Vector3(0, 1, 0);
         public float sqrMagnitude => x * x + y * y + z * z;
         public float magnitude => (float)Math.Sqrt(sqrMagnitude);
 

@@ -1,12 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): the scene objects and components the game's scripts
 // use. It is not the engine; it keeps objects, components and hierarchy so the scripts can run.
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Threading;
-using System.Threading.Tasks;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -54,7 +49,6 @@ namespace UnityEngine
             Engine.objects.Add(this);
         }
 
-        public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
@@ -149,7 +143,6 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
 
         public Transform parent => parentTransform;
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
         public Vector3 position

@@ -1,11 +1,7 @@
 // Stand-in for the Unity engine's UI, events and scene manager (UnityEngine.UI, UnityEngine.Events,
 // UnityEngine.SceneManagement): widgets that hold their state, and scene loads at the end of the frame.
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Threading;
-using System.Threading.Tasks;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
