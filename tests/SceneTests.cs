@@ -11,7 +11,7 @@ public class SceneTests
         // Playing level 4 makes it the level whose best time the result panel reads.
         string output = new Player().Saved("{\"currentLevel\":4,\"BestTime2-4\":75}").Play("wait 2.1", "click PlayButton0", "wait 2",
             "scene Home2", "frames 1", "show", "call MenuLevelsSystem.MenuLevelsSystem.LoadLevel 1", "call MenuLevelsSystem.MenuLevelsSystem.LoadLevel 3",
-            "frames 1", "show", "click Level0", "frames 2", "show", "scene Home2", "click Stage1Button", "frames 2", "show", "click ShowRewardedButton", "prefs");
+            "frames 1", "show", "click Level0", "frames 2", "show", "scene Home2", "click Stage1Button", "frames 2", "show", "click ShowRewardedButton", "call MenuLevelsSystem.MenuLevelsSystem.RateButton", "prefs");
         string[] screens = output.Split("> scene").Skip(1).ToArray();
         Assert.Contains("image Level0: levelStatus0\n", screens[1]);
         Assert.Contains("anim Level0: default", screens[1]);
@@ -20,6 +20,7 @@ public class SceneTests
         Assert.Contains("Heyzap: video Show", output);
         Assert.StartsWith(" Home1", screens[5]);
         Assert.Contains("Heyzap: incentivized Show", output);
+        Assert.Contains("OpenURL market://", output);
         Assert.Contains("BestTime1-0 = 10", output);
     }
 
