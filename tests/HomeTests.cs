@@ -135,7 +135,7 @@ public class HomeTests
         Assert.Contains("LivesLeft = 1\n", output);
         Assert.Contains("Artefacts = 50", output);
 
-        string full = new Player().Play("wait 2.1", "click CloseLivesButton", "call GameManager.GameManager.ShowIncentivizedAd 0", "prefs");
+        string full = new Player().Play("wait 2.1", "call GameManager.GameManager.ShowIncentivizedAd 0", "prefs");
         Assert.Contains("LivesLeft = 10", full);
     }
 
