@@ -216,6 +216,12 @@ public class LevelControllerHelper : MonoBehaviour
             DestroyImmediate(lo);
         }
 
+        GameObject[] obstacles = GameObject.FindGameObjectsWithTag("Obstacle");
+        foreach (GameObject lo in obstacles)
+        {
+            DestroyImmediate(lo);
+        }
+
         // Maze walls are found only by the "mazeElement" tag; untagged parts are left in place.
         GameObject[] mazes = GameObject.FindGameObjectsWithTag("mazeElement");
         foreach(GameObject ma in mazes)

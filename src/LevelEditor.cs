@@ -137,6 +137,11 @@ public class LevelEditor : MonoBehaviour {
         {
             DestroyImmediate(toDeleteA[i]);
         }
+        GameObject[] toDeleteO = GameObject.FindGameObjectsWithTag("Obstacle");
+        for (int i = 0; i < toDeleteO.Length; i++)
+        {
+            DestroyImmediate(toDeleteO[i]);
+        }
         // Unlike ClearObjects, this also removes maze pieces and the floor.
         GameObject[] toClean = GameObject.FindGameObjectsWithTag("mazeElement");
         foreach(GameObject cleaning in toClean)
@@ -172,6 +177,11 @@ public class LevelEditor : MonoBehaviour {
         for (int i = 0; i < toDeleteA.Length; i++)
         {
             DestroyImmediate(toDeleteA[i]);
+        }
+        GameObject[] toDeleteO = GameObject.FindGameObjectsWithTag("Obstacle");
+        for (int i = 0; i < toDeleteO.Length; i++)
+        {
+            DestroyImmediate(toDeleteO[i]);
         }
     }
 

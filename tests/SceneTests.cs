@@ -55,14 +55,17 @@ public class SceneTests
         Player player = new Player();
         player.File("LevelsRes1.json", System.IO.File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "LevelsRes.json")));
         string output = player.Play("scene LevelEditor", "call Editor.LevelEditor.LoadLevelsFromJson", "set Editor.LevelEditor.editorLevel 3",
-            "call Editor.LevelEditor.LoadLevelFromAllLevels", "place Key 5.3 0 4.8", "frames 1", "call Editor.LevelEditor.SaveLevelToAllLevels",
+            "call Editor.LevelEditor.LoadLevelFromAllLevels", "place Key 5.3 0 4.8", "place Obstacle 7.2 0 6.9", "frames 1", "call Editor.LevelEditor.SaveLevelToAllLevels",
             "set Editor.LevelEditor.versionNumber 2", "call Editor.LevelEditor.SaveLevelsToJson", "call Editor.LevelEditor.ClearObjects", "map",
             "call Editor.LevelEditor.ClearScene", "map", "call Editor.LevelEditor.ResetAllLevels", "prefs",
-            "call Editor.LevelEditor.LoadLevelsFromJson", "call Editor.LevelEditor.LoadLevelFromAllLevels", "map");
+            "call Editor.LevelEditor.LoadLevelsFromJson", "call Editor.LevelEditor.LoadLevelFromAllLevels", "map", "call Editor.LevelEditor.ClearScene", "map");
         string[] maps = output.Split("> map").Skip(1).ToArray();
         Assert.Contains("#...#.#.#", maps[0]);
+        Assert.Contains("#.......#", maps[0]);
         Assert.Contains("empty", maps[1]);
         Assert.Contains("#L.A#K#.#", maps[2]);
+        Assert.Contains("#......O#", maps[2]);
+        Assert.Contains("empty", maps[3]);
         Assert.Contains("> prefs\n\n> called", output);
 
         string firebase = System.IO.File.ReadAllText(Path.Combine(player.Data, "LevelsFirebase2.json"));
@@ -87,6 +90,7 @@ public class SceneTests
         Assert.Equal(20, GameObject.Find("LevelEngine").GetComponent<LevelEngine>().timeLimit);
 
         Engine.Run(() => UnityEngine.Object.Instantiate(controller.keyObj).transform.position = new Vector3(7.2f, 0, 6.9f));
+        Engine.Run(() => UnityEngine.Object.Instantiate(controller.obstacleObj).transform.position = new Vector3(3.4f, 0, 6.6f));
         Engine.Step();
         Engine.Run(helper.UpdateAll);
         Assert.Equal(90, controller.locksData.Single().orientation);
@@ -96,6 +100,7 @@ public class SceneTests
         Engine.Run(helper.Clear);
         Assert.Empty(GameObject.FindGameObjectsWithTag("mazeElement"));
         Assert.Empty(GameObject.FindGameObjectsWithTag("Key"));
+        Assert.Empty(GameObject.FindGameObjectsWithTag("Obstacle"));
         Assert.Null(GameObject.Find("Floor(Clone)"));
     }
 }
