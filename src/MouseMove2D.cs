@@ -144,7 +144,7 @@ public class MouseMove2D : MonoBehaviour
     {
         Debug.Log("tilted");
         // Stores the current device tilt as the neutral position for tilt steering.
-        tiltCenter = new Vector3(Input.acceleration.x, Input.acceleration.y, Input.acceleration.z);
+        tiltCenter = new Vector3(Input.acceleration.x, Input.acceleration.y + 0.6f, Input.acceleration.z);
     }
 
     public void OnHitEndColl()

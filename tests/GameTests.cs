@@ -53,7 +53,7 @@ public class GameTests
     {
         string output = Level(5, "", "wait 7.5", "touch 1 3", "wait 1", "release", "show",
             "set Ball.MouseMove2D.tiltControls true", "tilt 0.3 -0.6", "wait 1", "show",
-            "tilt 0.3 0", "click ResetTiltButton", "tilt 0.3 -0.6", "wait 1", "show",
+            "tilt 0.3 -0.4", "click ResetTiltButton", "wait 1", "show",
             "set Ball.MouseMove2D.tiltControls false", "set Ball.MouseMove2D.goToStart true", "wait 2", "show");
         string[] balls = output.Split('\n').Where(l => l.StartsWith("ball ")).ToArray();
         Assert.Equal(new[] { "ball (1.00, 0.00, 2.00)", "ball (5.00, 0.00, 2.00)", "ball (5.00, 0.00, 2.00)" }, balls.Take(3));
