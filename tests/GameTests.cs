@@ -128,11 +128,13 @@ public class GameTests
     [Fact]
     public void PauseStopsTimeRestartSpendsALifeAndExitGoesHome()
     {
-        string output = Level(5, "", "wait 7.5", "click PauseButton", "wait 2", "show", "click ResumeButton", "wait 1", "show",
+        string output = Level(5, "", "wait 7.5", "call LevelEngine.LevelEngine.ChangeTimeScale 0", "touch 9 9", "wait 1", "release",
+            "click PauseButton", "wait 2", "show", "click ResumeButton", "wait 1", "show",
             "click PauseButton", "click RestartButton", "wait 1", "show", "prefs");
         string[] screens = output.Split("> scene").Skip(1).ToArray();
         Assert.Contains("window PauseWindow", screens[0]);
         Assert.Contains("timer 1.0 of 40 stopped", screens[0]);
+        Assert.Contains("ball (1.00, 0.00, -1.00)", screens[0]);
         Assert.Contains("timer 2.0 of 40 running", screens[1]);
         Assert.Contains("Analytics: Level_Reload Level=5", output);
         Assert.Contains("text IntroTitle: Level 6", screens[2]);

@@ -114,7 +114,9 @@ namespace UnityEngine
     public static class Time
     {
         public static float timeScale = 1f;
-        public static float deltaTime => timeScale / 30f;
+        internal static bool inFixedStep;
+        // In FixedUpdate it is the fixed step, whatever the scale.
+        public static float deltaTime => inFixedStep ? 1f / 30f : timeScale / 30f;
     }
 
     /// <summary>Set by the host: a touch also counts as mouse button 0, as on a phone.</summary>
