@@ -6,6 +6,7 @@ using Firebase.Database;
 using System.IO;
 using System;
 using System.Net;
+using System.Threading.Tasks;
 using UnityEngine.UI;
 using Firebase.RemoteConfig;
 using UnityEngine.SceneManagement;
@@ -108,6 +109,10 @@ public class FirebaseDataManager : MonoBehaviour
         {
             if (DebugText != null) DebugText.text = "WTF HAPPENED";
             Debug.Log("Levels failed");
+            // Such a page (a login portal, say) is no connection: the newer of Resources and the save
+            // is used.
+            SetAllLevelsFromJson(GetVersionFromResources() > GetVersionFromSave() ? GetJsonFromResources() : GetJsonFromSave());
+            PrepareCurrentLevel();
         }
 
         //IF connected to internet
@@ -125,7 +130,7 @@ public class FirebaseDataManager : MonoBehaviour
             }
 
             //If the version from Firebase is the highest -> Loaded from the Firebase
-			if (onlineVersion > GetVersionFromSave())
+			if (onlineVersion > GetVersionFromSave() && onlineVersion >= GetVersionFromResources())
             {
 				if (DebugText != null) DebugText.text = "V: " + onlineVersion + " , Json loaded from : Firebase";
 				SetAllLevelsFromFirebase();
@@ -325,12 +330,14 @@ public class FirebaseDataManager : MonoBehaviour
 
         Firebase.Unity.Editor.FirebaseEditorExtensions.SetEditorDatabaseUrl(Firebase.FirebaseApp.DefaultInstance, "https://your-project-id.firebaseio.com/"); //PRODUCTION ENVIROMENT
 
-        //Get all levels
+        //Get all levels; the continuation saves and prepares them, so it runs on the main thread
         FirebaseDatabase.DefaultInstance.GetReference("V0").GetValueAsync().ContinueWith(task =>
         {
             if (task.IsFaulted)
             {
                 Debug.Log("failed");
+                SetAllLevelsFromJson(GetVersionFromResources() > GetVersionFromSave() ? GetJsonFromResources() : GetJsonFromSave());
+                PrepareCurrentLevel();
             }
             else if (task.IsCompleted)
             {
@@ -366,7 +373,7 @@ public class FirebaseDataManager : MonoBehaviour
             }
 
                 
-        });
+        }, TaskScheduler.FromCurrentSynchronizationContext());
 
 
 

@@ -43,6 +43,11 @@ public class HomeTests
         string output = player.Play("wait 4", "show", "wait 4", "show");
         Assert.DoesNotContain("Json loaded", output.Substring(0, output.IndexOf("> waited 4 s", output.IndexOf("> scene"))));
         Assert.Contains("V: 1 , Json loaded from : Resources", output);
+
+        // A page that is not the expected one (a login portal) counts as no connection.
+        Player portal = new Player();
+        using var login = Player.OnlinePage(portal, "<html><head><title>Sign in</title></head></html>");
+        Assert.Contains("map x 0..6, z 7..-1", portal.Play("wait 2.5", "click PlayButton0", "wait 2", "map"));
     }
 
     [Fact]

@@ -50,8 +50,8 @@ sealed class Player
         return output.Result;
     }
 
-    /// <summary>A page on this machine that answers as the connection check expects.</summary>
-    public static HttpListener OnlinePage(Player player)
+    /// <summary>A page on this machine; by default it answers as the connection check expects.</summary>
+    public static HttpListener OnlinePage(Player player, string html = "<html itemscope itemtype=\"http://schema.org/WebPage\" lang=\"en\"><head></head></html>")
     {
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
@@ -65,7 +65,7 @@ sealed class Player
             while (page.IsListening)
             {
                 HttpListenerContext call = await page.GetContextAsync();
-                byte[] body = Encoding.UTF8.GetBytes("<html itemscope itemtype=\"http://schema.org/WebPage\" lang=\"en\"><head></head></html>");
+                byte[] body = Encoding.UTF8.GetBytes(html);
                 await call.Response.OutputStream.WriteAsync(body);
                 call.Response.Close();
             }
