@@ -39,14 +39,15 @@ public class SceneTests
     }
 
     [Fact]
-    public void RemoteReadoutWaitsForAFetchedRateFirstTimeOtherThanOne()
+    public void RemoteReadoutShowsTheFetchedRateFirstTimeOrTheDefault()
     {
         Player player = new Player();
         player.RemoteConfig = player.File("config.json", "{\"rate_first_time\":\"5\"}");
         Assert.Contains("text RemoteText: 5", player.Play("scene RemoteData", "frames 2", "show"));
 
-        player.RemoteConfig = player.File("config.json", "{\"rate_first_time\":\"1\"}");
-        Assert.Contains("text RemoteText: \n", player.Play("scene RemoteData", "wait 2", "show"));
+        // A failed fetch leaves the default.
+        player.RemoteConfig = "";
+        Assert.Contains("text RemoteText: 1\n", player.Play("scene RemoteData", "frames 2", "show"));
     }
 
     [Fact]
