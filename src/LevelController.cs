@@ -55,9 +55,6 @@ public class LevelController : MonoBehaviour
 
     void Awake()
     {
-        // Wipes every saved pref, including the stored level json, version and current level, each
-        // time this runs.
-        PlayerPrefs.DeleteAll();
 
         
         mazeManager mm = GetComponent<mazeManager>();

@@ -85,7 +85,9 @@ public class SceneTests
         GameObject builder = GameObject.Find("LevelController");
         LevelControllerHelper helper = builder.GetComponent<LevelControllerHelper>();
         LevelController controller = builder.GetComponent<LevelController>();
+        PlayerPrefs.SetInt("currentLevel", 4);
         Engine.Run(helper.Recreate);
+        Assert.Equal(4, PlayerPrefs.GetInt("currentLevel"));
         Assert.Contains(GameObject.FindGameObjectsWithTag("mazeElement"), o => o.transform.position == new Vector3(8, 0, 10));
         Assert.Equal(new Vector3(3, 0, 3), GameObject.FindGameObjectsWithTag("Lock").Single().transform.position);
         Assert.Equal(20, GameObject.Find("LevelEngine").GetComponent<LevelEngine>().timeLimit);
