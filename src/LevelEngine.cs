@@ -110,6 +110,7 @@ public class LevelEngine : MonoBehaviour
         //SETS COINS AND KEYS
         keys = 0;
         Artefacts = 0;
+        LevelEnded = false;
         keysText.text = "x " + keys;
 
         //disable movement on start
@@ -220,7 +221,7 @@ public class LevelEngine : MonoBehaviour
         // The saved level is advanced here, so everything read afterwards (the intro, ads and
         // tiles) sees the next level.
         PlayerPrefs.SetInt("currentLevel", PlayerPrefs.GetInt("currentLevel") + 1);
-        LevelEnded = false;
+        LevelEnded = true;
         // Coins collected in the level are added to the saved total only on completion; failing or
         // exiting keeps none of them.
         PlayerPrefs.SetInt("Artefacts", PlayerPrefs.GetInt("Artefacts") + Artefacts);
@@ -398,6 +399,7 @@ public class LevelEngine : MonoBehaviour
             // coins the shop opens instead.
             timePassed = timeLimit - 5;
             PlayerPrefs.SetInt("Artefacts", PlayerPrefs.GetInt("Artefacts") - 300);
+            artefactsText.text = PlayerPrefs.GetInt("Artefacts").ToString();
             StartCoroutine(GetReady());
         }
         else
