@@ -37,7 +37,7 @@ public class FirebaseDataManager : MonoBehaviour
         public LevelData[] allLevels;
     }
     
-    int rate_first_time, rate_repeating_levels, level__start_ads_start, level__start_ads_end, bonus_level;
+    int rate_first_time, rate_repeating_levels, level_start_ads_start, level_start_ads_end, bonus_level;
 
     /// <summary>
     /// Only the first instance survives scene loads; a later copy makes that first instance reload
@@ -183,8 +183,8 @@ public class FirebaseDataManager : MonoBehaviour
         // below.
         rate_first_time = int.Parse(FirebaseRemoteConfig.GetValue("rate_first_time").StringValue);
         rate_repeating_levels = int.Parse(FirebaseRemoteConfig.GetValue("rate_repeating_levels").StringValue);
-        level__start_ads_start = int.Parse(FirebaseRemoteConfig.GetValue("level_start_ads_start").StringValue);
-        level__start_ads_end = int.Parse(FirebaseRemoteConfig.GetValue("level_start_ads_end").StringValue);
+        level_start_ads_start = int.Parse(FirebaseRemoteConfig.GetValue("level_start_ads_start").StringValue);
+        level_start_ads_end = int.Parse(FirebaseRemoteConfig.GetValue("level_start_ads_end").StringValue);
         bonus_level = int.Parse(FirebaseRemoteConfig.GetValue("bonus_level").StringValue);
         DebugText3.text = "BonusLev:" + GetLevelBonusLevel() + " RateSta:" + GetRateFirstTime() + " RateRpt:" + GetRateRepeatLevels()
             + " AdsStart:" + GetLevelStartAdsStart() + " AdsEnd:" + GetLevelStartAdsEnd();
@@ -387,9 +387,9 @@ public class FirebaseDataManager : MonoBehaviour
 	/// </summary>
 	public void PrepareCurrentLevel()
     {
-        int tf = PlayerPrefs.GetInt("currentLevel");
-        Debug.Log(tf);
-        LevelData currentLevel = allData.allLevels[tf];
+        int levelIndex = PlayerPrefs.GetInt("currentLevel");
+        Debug.Log(levelIndex);
+        LevelData currentLevel = allData.allLevels[levelIndex];
         Debug.Log(currentLevel.S);
 
         levelReference.lvlData = currentLevel;
@@ -413,12 +413,12 @@ public class FirebaseDataManager : MonoBehaviour
 
     public int GetLevelStartAdsStart()
     {
-        return level__start_ads_start;
+        return level_start_ads_start;
     }
 
     public int GetLevelStartAdsEnd()
     {
-        return level__start_ads_end;
+        return level_start_ads_end;
     }
 
     public int GetLevelBonusLevel()

@@ -417,9 +417,9 @@ public class LevelEngine : MonoBehaviour
         StartCoroutine(HomeLoader());
     }
 
-    public void ChangeTimeScale(float timer)
+    public void ChangeTimeScale(float scale)
     {
-        Time.timeScale = timer;
+        Time.timeScale = scale;
     }
 
     public void LoadHome()
