@@ -175,7 +175,7 @@ public class FirebaseDataManager : MonoBehaviour
         // The fetch is not awaited; the fixed 2-second wait stands in for it, and a slower fetch
         // leaves the defaults active.
         FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero);
-        yield return (new WaitForSeconds(2.0f));
+        yield return new WaitForSeconds(2.0f);
         FirebaseRemoteConfig.ActivateFetched();
 
 
@@ -342,9 +342,9 @@ public class FirebaseDataManager : MonoBehaviour
             else if (task.IsCompleted)
             {
                 DataSnapshot snapshot = task.Result;
-                Debug.Log(snapshot.GetRawJsonValue().ToString());
+                Debug.Log(snapshot.GetRawJsonValue());
 
-                file = snapshot.GetRawJsonValue().ToString();
+                file = snapshot.GetRawJsonValue();
 
                 Debug.Log("lol");
 

@@ -35,7 +35,7 @@ public class GameCanvasController : MonoBehaviour
 
         Star.sprite = StarRanks[starRank];
         // Formats seconds as mm:ss; 125 seconds shows "02:05".
-        TimeText.text = "" + Mathf.Floor(timePassed/60).ToString("00") + ":" + Mathf.Floor(timePassed%60).ToString("00");
+        TimeText.text = Mathf.Floor(timePassed/60).ToString("00") + ":" + Mathf.Floor(timePassed%60).ToString("00");
         LevelText.text = "LEVEL " + SceneManager.GetActiveScene().name ;
                     // Best times are stored per stage and level under "BestTime<stage>-<level>",
                     // in whole seconds.

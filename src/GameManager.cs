@@ -132,7 +132,7 @@ public class GameManager : MonoBehaviour {
             }else if(currentStage < i)
             {
                 // Builds "Level 11" and "Level 21" for stages 1 and 2.
-                stageRefs[i].levelText.text = "Level " + (i) + "1";
+                stageRefs[i].levelText.text = "Level " + i + "1";
                 stageRefs[i].playButton.gameObject.SetActive(false);
             }
         }
@@ -410,7 +410,7 @@ public class GameManager : MonoBehaviour {
             while (t < 1f)
             {
                 windowAlpha.alpha = t;
-                t += 4 * (Time.deltaTime);
+                t += 4 * Time.deltaTime;
                 yield return null;
             }
             windowAlpha.alpha = 1;
@@ -421,7 +421,7 @@ public class GameManager : MonoBehaviour {
             while (t > 0f)
             {
                 windowAlpha.alpha = t;
-                t -= 2 * (Time.deltaTime);
+                t -= 2 * Time.deltaTime;
                 yield return null;
             }
             windowAlpha.alpha = 0;

@@ -10,7 +10,7 @@ public class LevelEditor : MonoBehaviour {
     {
         // The version number is part of the file name, so versionNumber must match the saved file.
         string data = File.ReadAllText(Application.persistentDataPath+"/LevelsRes"+versionNumber+".json");
-        GetComponent<FirebaseDataManager>().SetAllLevelsFromJson(data.ToString());
+        GetComponent<FirebaseDataManager>().SetAllLevelsFromJson(data);
 
     }
     //SAVE JSON LEVEL DATA

@@ -317,7 +317,7 @@ public class LevelEngine : MonoBehaviour
         //The counter for the coins in the level
         for (int i = 0; i <= Artefacts; i++)
         {
-            yield return new WaitForSeconds((0.1f));
+            yield return new WaitForSeconds(0.1f);
             artefactsTextLevelEnd.text = i.ToString();
         }
 
@@ -334,14 +334,14 @@ public class LevelEngine : MonoBehaviour
         continueWindow.SetActive(false);
 
         getReadyWindow.gameObject.SetActive(true);
-        getReadyCountdown.text = (3).ToString();
+        getReadyCountdown.text = "3";
         getReadyCountdown.GetComponent<Animation>().Play();
         yield return new WaitForSeconds(1f);
-        getReadyCountdown.text = (2).ToString();
+        getReadyCountdown.text = "2";
         getReadyCountdown.GetComponent<Animation>().Play();
 
         yield return new WaitForSeconds(1f);
-        getReadyCountdown.text = (1).ToString();
+        getReadyCountdown.text = "1";
         getReadyCountdown.GetComponent<Animation>().Play();
 
         yield return new WaitForSeconds(1f);

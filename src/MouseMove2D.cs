@@ -106,7 +106,7 @@ public class MouseMove2D : MonoBehaviour
                 {
                     if (dir != Vector3.zero)
                     {
-                        transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(dir), Time.deltaTime * 1f);
+                        transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(dir), Time.deltaTime);
                     }
                 }
                 if (dir != Vector3.zero)
